@@ -1,0 +1,6 @@
+namespace Shell.NET.Cut
+{
+    ///<exclude/>
+    class NamespaceDoc {
+    }
+}
