@@ -133,7 +133,8 @@ namespace Shell.NET.Cut
             if (m_opttail != null && m_opttail.Length > 0) {
                 DirectoryScanner ds = new DirectoryScanner(m_opttail);
                 foreach (string file in ds.FileNames) 
-                    Cut (FileLib.OpenTextFileForRead(file), writer);
+                    using (TextReader reader = FileLib.OpenTextFileForRead(file))
+                        Cut (reader, writer);
             }
             else 
                 Cut(StdIn, writer);
