@@ -151,7 +151,7 @@ namespace Shell.NET.Cut
         }
 
         void CutChars (string line, TextWriter writer) {
-            bool hasChars = true;
+            bool isEmpty = true;
             foreach (Range range in m_optChars) {
                 int n = Math.Max(range.Lower, 1) - 1;
                 int m = Math.Min(line.Length, range.Upper);
@@ -159,17 +159,17 @@ namespace Shell.NET.Cut
                     // Ranges are 1-based and inclusive. Lower becomes a 0-based start and Upper is
                     // clipped to the line length, so range 2-4 on "abcdef" gives n=1, m=4 and
                     // writes "bcd".
-                    writer.Write ("{0}", line[i]); hasChars = false;
+                    writer.Write ("{0}", line[i]); isEmpty = false;
                 }
             }
             // The flag stays true until a character is written, so a line too short for every
             // range produces no output line at all.
-            if (!hasChars)
+            if (!isEmpty)
                 writer.WriteLine();
         }
 
         void CutFields (string line, TextWriter writer) {
-            bool hasChars = true;
+            bool isEmpty = true;
             // This test trims the line the same way GetField does, so both agree on whether a line
             // has a separator.
             if (!HasField (line)) {
@@ -186,14 +186,14 @@ namespace Shell.NET.Cut
                     string s = GetField (line, i); if (s == null) break;
                     // The separator goes before every field except the first one written on the
                     // line.
-                    if (!hasChars)
+                    if (!isEmpty)
                         writer.Write ("{0}", m_optFieldSeparator);
                     else
-                        hasChars = false;
+                        isEmpty = false;
                     writer.Write ("{0}", s);
                 }
             }
-            if (!hasChars) {
+            if (!isEmpty) {
                 writer.WriteLine();
             }
         }
