@@ -60,11 +60,9 @@ namespace Shell.NET.Cut
         protected override string[] UsageLines
         {
             get {
-                string[] array = { 
+                return new string[] { 
                                  "usage: Cut [options] filepattern*"
                                  };
-
-                return array;
             }
         }
 
@@ -72,7 +70,7 @@ namespace Shell.NET.Cut
         protected override string[] UsageLinesAfter
         {
             get  {
-                string[] array = { 
+                return new string[] { 
                                  "Notes:",
                                  "------",
                                  " * stdout is assumed when the -o option is missing.",
@@ -80,8 +78,6 @@ namespace Shell.NET.Cut
                                  " * The output encoding type can be any of the .NET supported encoding,",
                                  "   including default, ascii, utf-7, utf-8, and utf-16."
                                  };
-
-                return array;
             }
         }
         
@@ -119,7 +115,7 @@ namespace Shell.NET.Cut
         ///<exclude/>
         protected override int Main() {
             if (m_sOutput == string.Empty)
-                Cut((TextWriter) StdOut);
+                Cut(StdOut);
             else {
                 using (TextWriter writer = new StreamWriter(m_sOutput, 
                     m_optAppend, m_dstEncoding))
@@ -253,7 +249,7 @@ namespace Shell.NET.Cut
             if (s.Equals(""))
                 return false;
 
-            return (s.IndexOf(m_optFieldSeparator) != -1)? true : false;
+            return s.IndexOf(m_optFieldSeparator) != -1;
         }
     }
 }
